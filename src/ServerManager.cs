@@ -338,7 +338,7 @@ public class ServerManager : MonoBehaviour
             {
                 foreach (var plug in sockets)
                 {
-                    dict.Add("socket rest", plug);
+                    dict.Add("socket rest" + dict.Count, plug);
                 }
             }
 

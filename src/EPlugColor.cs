@@ -1,0 +1,7 @@
+public enum EPlugColor
+{
+    Blue,
+    Red,
+    Yellow,
+    Green
+}

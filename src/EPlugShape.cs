@@ -1,0 +1,7 @@
+public enum EPlugShape
+{
+    Circle,
+    Square,
+    Cross,
+    Triangle
+}
