@@ -166,6 +166,8 @@ public class ClientController : MonoBehaviour
 
     private void HandleServerState(ServerState state)
     {
+        // An empty state node gives no state to act on.
+        if (state?.output == null) return;
         // Every server state update is acknowledged with its timestamp, including states that
         // leave the canvas unchanged.
         network.CheckIn(state.output.TimeStamp);

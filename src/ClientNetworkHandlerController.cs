@@ -101,12 +101,13 @@ public class ClientNetworkHandlerController : MonoBehaviour
 
     public void CheckIn()
     {
-        var state = new ServerState();
-        Database.Game(firebase, gameTag).OnGetSuccess += (Firebase firebase1, DataSnapshot snapshot) =>
+        var node = Database.GlobalState(firebase, gameTag);
+        node.OnGetSuccess += (Firebase firebase1, DataSnapshot snapshot) =>
         {
-            state = UnpackServerState(snapshot.RawJson);
+            var state = UnpackServerState(snapshot.RawJson) ?? new ServerState();
+            CheckIn(state.output.TimeStamp);
         };
-        CheckIn(state.output.TimeStamp);
+        node.GetValue();
     }
     
     // keep_alive: copy the server timestamp from state.output.TimeStamp to echo back that I'm still alive

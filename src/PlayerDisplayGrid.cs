@@ -53,6 +53,7 @@ public class PlayerDisplayGrid : MonoBehaviour
         if (display != null)
         {
             _playerDisplays.Remove(display);
+            Destroy(display.gameObject);
         }
     }
 }

@@ -35,7 +35,8 @@ public class RoomCodeGridDisplay : MonoBehaviour
 
     public void CheckCode()
     {
-        Network.TryGetGame(GetCurrentCode(),  CheckIn);
+        var code = GetCurrentCode();
+        Network.TryGetGame(code, (firebase, snapshot) => CheckIn(code, snapshot));
     }
 
     private string GetCurrentCode()
@@ -47,12 +48,11 @@ public class RoomCodeGridDisplay : MonoBehaviour
         return string.Join("", codes);
     }
 
-    private void CheckIn(SimpleFirebaseUnity.Firebase firebase, SimpleFirebaseUnity.DataSnapshot snapshot)
+    private void CheckIn(string code, SimpleFirebaseUnity.DataSnapshot snapshot)
     {
         // An empty snapshot or the JSON literal null means there is no game for this code.
         if (!string.IsNullOrEmpty(snapshot.RawJson) && snapshot.RawJson != "null")
         {
-            var code = GetCurrentCode();
             Client.Init(code);
         }
         else

@@ -49,18 +49,29 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void LobbyListsPhonesAndShowsStartAtTheFourth()
+    public void LobbyListsPhonesShowsStartAtTheFourthAndDropsOneThatLeaves()
     {
         Host(4);
         for (var phone = 1; phone <= 4; phone++)
         {
             Assert.DoesNotContain("StartButton", game.Screen(0));
-            Join(phone);
+            TapCode(phone, code);
+            Tap(phone, "JoinButton");
+            // The phone checks in at once with the host's latest timestamp.
+            Assert.Equal((float)Stored()["game"]["output"]["TimeStamp"], (float)Stored()["player"][Tag(phone)]["output"]["keep_alive"]);
+            game.Run(1f);
             Assert.Contains("WaitCanvas", Lines(phone)[0]);
             Assert.Contains("Name: " + Tag(phone), game.Screen(0));
             Assert.Equal(phone, Lines(0).Count(l => l.Contains("Led: led on")));
         }
         Assert.Contains("StartButton: Start", game.Screen(0));
+
+        // Phone 4 goes quiet, as when its app closes, and its node is removed.
+        game.Screens[4].GetComponent<ClientNetworkHandlerController>().getServerStateCallbacks = null;
+        Database.Player(Database.CreateRoot(), code, Tag(4)).SetValue(null);
+        game.Run(1f);
+        Assert.DoesNotContain("Name: " + Tag(4), game.Screen(0));
+        Assert.Equal(3, Lines(0).Count(l => l.Contains("Led: led on")));
     }
 
     [Fact]
