@@ -80,12 +80,12 @@ public class PlugsController : MonoBehaviour
         Debug.Log(inCanvas.ToString());
         // Destroy is deferred, so the destroyed objects are still counted as children until the
         // end of the frame.
-        foreach (var child in transform)
+        foreach (Transform child in transform)
         {
-            var id = ((Transform)child).gameObject.GetComponent<PlugController>().cable.cable_id;
+            var id = child.gameObject.GetComponent<PlugController>().cable.cable_id;
             if (!desiredCables.ContainsKey(id))
             {
-                Destroy(((Transform)child).gameObject);
+                Destroy(child.gameObject);
             }
             else
             {
@@ -105,8 +105,7 @@ public class PlugsController : MonoBehaviour
     private void AddCable(Cable cable)
     {
         var ui = Instantiate(cablePrefab, transform);
-        var pos = GetPosition();
-        ui.transform.localPosition = pos;
+        ui.transform.localPosition = GetPosition();
 
         var script = ui.GetComponent<PlugController>();
         script.SetCable(cable, socketSpriteHelper);
