@@ -102,7 +102,7 @@ public class ClientNetworkHandlerController : MonoBehaviour
     public void CheckIn()
     {
         var node = Database.GlobalState(firebase, gameTag);
-        node.OnGetSuccess += (Firebase firebase1, DataSnapshot snapshot) =>
+        node.OnGetSuccess += (Firebase sender, DataSnapshot snapshot) =>
         {
             var state = UnpackServerState(snapshot.RawJson) ?? new ServerState();
             CheckIn(state.output.TimeStamp);

@@ -10,7 +10,7 @@ public class SocketFrameController : MonoBehaviour
     public SocketSpriteHelper socketSpriteHelper;
     public GameObject socketPrefab;
     public GameObject connectedPrefab;
-    public delegate void SocketSelected(PlugType cable);
+    public delegate void SocketSelected(PlugType plug);
     public SocketSelected socketSelectedCallbacks;
 
     public void Activate()
