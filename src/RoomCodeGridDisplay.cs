@@ -16,7 +16,7 @@ public class RoomCodeGridDisplay : MonoBehaviour
         {
             // Each element gets the first hex digit of its index, so only the first 16 elements
             // get distinct codes and later ones repeat a code.
-            CodeElements[i].Code = (i.ToString("x").ToCharArray()[0]);
+            CodeElements[i].Code = i.ToString("x")[0];
         }
     }
 

@@ -77,7 +77,7 @@ public class ServerManager : MonoBehaviour
         // SocketPositions must hold at least shapes × colors entries, one for each socket.
         for (var i = 0; i < _shapes * _colors; i++)
         {
-            var s = Instantiate(SocketPrefab, SocketPositions[i].transform);
+            var s = Instantiate(SocketPrefab, SocketPositions[i]);
             s.transform.localPosition = Vector3.zero;
             _sockets.Add(s);
         }
@@ -137,7 +137,7 @@ public class ServerManager : MonoBehaviour
         while (ServerManagerState.output.GameState == EServerGameState.WaitingForPlayersInput)
         {
             // The start button is shown only once at least MinPlayers have joined.
-            StartButton.gameObject.SetActive(_clients != null && !(CurrentPlayers < MinPlayers));
+            StartButton.gameObject.SetActive(_clients != null && CurrentPlayers >= MinPlayers);
             PlayerDisplay.UpdatePlayers(_clients);
             yield return null;
         }
